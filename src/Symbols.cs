@@ -53,6 +53,43 @@ namespace NationalInstruments.InstrumentFramework.CounterInput
     }
 
     /// <summary>
+    /// Describes where a terminal comes from.
+    /// </summary>
+    public enum TerminalSource
+    {
+        /// <summary>
+        /// The device picks its default terminal.
+        /// </summary>
+        Default,
+
+        /// <summary>
+        /// The user picked the terminal.
+        /// </summary>
+        Custom
+    }
+
+    /// <summary>
+    /// Describes a channel's parameters.
+    /// </summary>
+    public interface IChannelParameters
+    {
+        /// <summary>
+        /// Gets the channel name.
+        /// </summary>
+        string Name { get; }
+
+        /// <summary>
+        /// Gets a value indicating whether the channel is enabled.
+        /// </summary>
+        bool Enabled { get; }
+
+        /// <summary>
+        /// Gets the counter source.
+        /// </summary>
+        string Source { get; }
+    }
+
+    /// <summary>
     /// Describes operations that may be performed on a Counter Input Driver.
     /// </summary>
     public interface IDriverOperations : NationalInstruments.InstrumentFramework.IDriverOperations, NationalInstruments.InstrumentFramework.Timing.IDriverOperations

@@ -34,7 +34,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.FrequencyCounter
         /// </summary>
         public IRange GetCounterRange(IDeviceCapabilities deviceCapabilities, IChannelParameters channelParameters, ICounterParameters counterParameters)
         {
-            return ((ISourceCapabilities)deviceCapabilities.CapabilitiesForSource(channelParameters.Source)).RangeForMeasurementType(counterParameters.MeasurementType, Units.Base);
+            return ((ISourceCapabilities)deviceCapabilities.CapabilitiesForSource(channelParameters.Source)).RangeForMeasurementType(counterParameters.MeasurementType, InstrumentFramework.Units.Base);
         }
     }
 }

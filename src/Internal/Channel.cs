@@ -706,7 +706,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
                 // Any parameters that are not counter parameters are treated as encoder
                 // parameters; the terminal name "TerminalA" chooses A, and any other name chooses
                 // B.
-                var encoderParameters = channelParameters as ChannelParameters;
+                var encoderParameters = channelParameters as Encoder.ChannelParameters;
                 return terminal.TerminalName.Equals("TerminalA") ? encoderParameters.TerminalA : encoderParameters.TerminalB;
             }
         }

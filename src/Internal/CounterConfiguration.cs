@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using Newtonsoft.Json.Linq;
+using NationalInstruments.InstrumentFramework.Help;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using NationalInstruments.InstrumentFramework.CounterInput.Resources;
+using NationalInstruments.InstrumentFramework.Help;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
 {

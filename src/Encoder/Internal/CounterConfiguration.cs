@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NationalInstruments.InstrumentFramework.CounterInput.Internal;
 using NationalInstruments.InstrumentFramework.CounterInput.Resources;
+using NationalInstruments.InstrumentFramework.Help;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Internal
 {

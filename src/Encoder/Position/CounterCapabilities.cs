@@ -36,7 +36,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Position
         {
             // The device capabilities for the channel's source give the range for this measurement
             // type and unit.
-            return deviceCapabilities.CapabilitiesForSource(channelParameters.Source).RangeForMeasurementType(counterParameters.MeasurementType, counterParameters.Units);
+            return ((ISourceCapabilities)deviceCapabilities.CapabilitiesForSource(channelParameters.Source)).RangeForMeasurementType(counterParameters.MeasurementType, counterParameters.Units);
         }
 
         #endregion

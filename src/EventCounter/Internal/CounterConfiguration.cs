@@ -3,6 +3,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NationalInstruments.InstrumentFramework.CounterInput.Internal;
 using NationalInstruments.InstrumentFramework.CounterInput.Resources;
+using NationalInstruments.InstrumentFramework.Help;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.EventCounter.Internal
 {

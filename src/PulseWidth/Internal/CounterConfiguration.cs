@@ -3,6 +3,7 @@ using NationalInstruments.InstrumentFramework.CounterInput.Internal;
 using NationalInstruments.InstrumentFramework.CounterInput.Resources;
 using System.Collections.Generic;
 using System.Linq;
+using NationalInstruments.InstrumentFramework.Help;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.PulseWidth.Internal
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using NationalInstruments.InstrumentFramework.CounterInput.Internal;
 using NationalInstruments.InstrumentFramework.CounterInput.Encoder.Internal;
+using NationalInstruments.InstrumentFramework.Help;
 using CounterParameters = NationalInstruments.InstrumentFramework.CounterInput.Encoder.Position.CounterParameters;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Position.Internal

@@ -62,7 +62,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Velocity.
             // derived from the imported velocity unit.
             if (export == false)
             {
-                PulseRatio.UpdateRangeAndValue(PulseRatio.CurrentValue, PulseRatio.Minimum, PulseRatio.Maximum, UnitsFactory.CreateMetricUnits(Units.CurrentValue));
+                PulseRatio.UpdateRangeAndValue(PulseRatio.CurrentValue, PulseRatio.Minimum, PulseRatio.Maximum, UnitsFactory.CreateMetricUnits(GetPulseRatioUnitFromUnit(Units.CurrentValue)));
             }
         }
 
