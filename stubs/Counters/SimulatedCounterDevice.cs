@@ -36,15 +36,9 @@ namespace SimulatedCounters
         };
 
         private readonly Dictionary<int, double> timebaseRates = new Dictionary<int, double>();
-        private int counterCount;
 
         public SimulatedCounterDevice(string name = "Dev1", int counterCount = 4, SimulatedSignal signal = null)
         {
-            if (string.IsNullOrWhiteSpace(name) || name.Contains('/'))
-            {
-                throw new ArgumentException("A device name must be non-empty and contain no slash.", nameof(name));
-            }
-
             Name = name;
             CounterCount = counterCount;
             Signal = signal ?? new SimulatedSignal();
@@ -58,21 +52,9 @@ namespace SimulatedCounters
         public string Name { get; }
 
         /// <summary>
-        /// Gets or sets the number of counters (at least 1).
+        /// Gets or sets the number of counters.
         /// </summary>
-        public int CounterCount
-        {
-            get { return counterCount; }
-            set
-            {
-                if (value < 1)
-                {
-                    throw new ArgumentOutOfRangeException(nameof(value), value, "A device has at least one counter.");
-                }
-
-                counterCount = value;
-            }
-        }
+        public int CounterCount { get; set; }
 
         public SimulatedSignal Signal { get; set; }
 
@@ -160,11 +142,6 @@ namespace SimulatedCounters
 
         public void SetTimebaseRate(int counterIndex, double rate)
         {
-            if (!(rate > 0.0))
-            {
-                throw new ArgumentOutOfRangeException(nameof(rate), rate, "A timebase rate must be above zero.");
-            }
-
             timebaseRates[counterIndex] = rate;
         }
 

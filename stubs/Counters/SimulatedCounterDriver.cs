@@ -24,7 +24,7 @@ namespace SimulatedCounters
 
         public SimulatedCounterDriver(IDeviceManager deviceManager)
         {
-            DeviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
+            DeviceManager = deviceManager;
         }
 
         public IDeviceManager DeviceManager { get; }
@@ -60,11 +60,6 @@ namespace SimulatedCounters
         /// </summary>
         public void ConfigureCounter(IChannelParameters channelParameters, ICounterParameters counterParameters, IUpdateInformation updateInformation)
         {
-            if (channelParameters == null || counterParameters == null)
-            {
-                throw new ArgumentNullException(channelParameters == null ? nameof(channelParameters) : nameof(counterParameters));
-            }
-
             var pair = new KeyValuePair<IChannelParameters, ICounterParameters>(channelParameters, counterParameters);
             int index = IndexOf(channelParameters.Name);
             if (index < 0)
@@ -147,16 +142,6 @@ namespace SimulatedCounters
         public void Read(ITimingOperations timingOperations, long sampleCount, out string[] counterNames, out DateTime startTime, out double sampleIntervalInSeconds, out double[][] samples)
         {
             double rate = timingOperations != null ? timingOperations.SampleRate : SampleRate;
-            if (!(rate > 0.0) || double.IsInfinity(rate))
-            {
-                throw new InvalidOperationException("The sample rate must be above zero to read counters.");
-            }
-
-            if (sampleCount < 0 || sampleCount > int.MaxValue)
-            {
-                throw new ArgumentOutOfRangeException(nameof(sampleCount), sampleCount, "The sample count must be between 0 and int.MaxValue.");
-            }
-
             var enabled = counters.Where(pair => pair.Key.Enabled).ToList();
             var devices = enabled.Select(pair => AvailableDevice(pair.Key.Source)).ToList();
 

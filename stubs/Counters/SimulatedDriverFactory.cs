@@ -1,5 +1,4 @@
 // Stand-in for the counter hardware and its driver: the factory the host asks for a driver.
-using System;
 using NationalInstruments.InstrumentFramework;
 
 namespace SimulatedCounters
@@ -11,7 +10,7 @@ namespace SimulatedCounters
     {
         public SimulatedDriverFactory(IDeviceManager deviceManager)
         {
-            DeviceManager = deviceManager ?? throw new ArgumentNullException(nameof(deviceManager));
+            DeviceManager = deviceManager;
         }
 
         public IDeviceManager DeviceManager { get; }

@@ -64,7 +64,7 @@ namespace NationalInstruments.InstrumentFramework
 
         public string ChannelEnabled => "Enabled";
 
-        public string ChannelSource => "Channel Source";
+        public string ChannelSource => "ChannelSource";
 
         public string Timing => "Timing";
 

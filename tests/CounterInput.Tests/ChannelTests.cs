@@ -2,9 +2,11 @@ using System;
 using System.Linq;
 using NationalInstruments.InstrumentFramework;
 using NationalInstruments.InstrumentFramework.CounterInput;
+using NationalInstruments.InstrumentFramework.CounterInput.Encoder;
 using NationalInstruments.InstrumentFramework.CounterInput.Internal;
 using SimulatedCounters;
 using Xunit;
+using PositionConfiguration = NationalInstruments.InstrumentFramework.CounterInput.Encoder.Position.Internal.CounterConfiguration;
 using EventCounterConfiguration = NationalInstruments.InstrumentFramework.CounterInput.EventCounter.Internal.CounterConfiguration;
 
 namespace CounterInput.Tests
@@ -57,19 +59,26 @@ namespace CounterInput.Tests
         }
 
         [Fact]
-        public void EncoderTerminalsAndCustomTerminalsReachTheDriver()
+        public void EncoderSettingsAndTerminalsReachTheDriver()
         {
             var host = new Host();
             var channel = host.Add(MeasurementType.LinearPosition, "Dev1/ctr1");
             Assert.Equal("Default (PFI2)", host.PaneAttribute<IEnumAttribute<string>>(channel, "A").CurrentValueAsString);
             Assert.Equal("Default (PFI3)", host.PaneAttribute<IEnumAttribute<string>>(channel, "B").CurrentValueAsString);
 
+            var configuration = (PositionConfiguration)channel.ActiveCounterConfiguration;
+            configuration.DecodingType.CurrentValue = DecodingType.X1;
+            configuration.InitialPosition.CurrentValue = 5;
+            configuration.ZIndexEnabled.CurrentValue = true;
             host.PaneAttribute<IEnumAttribute<string>>(channel, "B").CurrentValue = "/Dev1/PFI7";
+            host.PaneAttribute<IEnumAttribute<string>>(channel, "Z").CurrentValue = "/Dev1/PFI11";
             host.Instrument.ApplyChanges();
 
-            host.Driver.QueryCounter(channel.Alias.CurrentValue, MeasurementType.LinearPosition, out var channelParameters, out _);
+            host.Driver.QueryCounter(channel.Alias.CurrentValue, MeasurementType.LinearPosition, out var channelParameters, out var counterParameters);
             var encoder = (NationalInstruments.InstrumentFramework.CounterInput.Encoder.ChannelParameters)channelParameters;
+            var position = (NationalInstruments.InstrumentFramework.CounterInput.Encoder.Position.CounterParameters)counterParameters;
             Assert.Equal((TerminalSource.Default, TerminalSource.Custom, "/Dev1/PFI7"), (encoder.TerminalSourceA, encoder.TerminalSourceB, encoder.TerminalB));
+            Assert.Equal((DecodingType.X1, 5.0, true, TerminalSource.Custom, "/Dev1/PFI11"), (position.DecodingType, position.InitialPosition, position.ZIndexEnabled, position.TerminalSourceZ, position.TerminalZ));
             Assert.Equal("PFI7", host.PaneAttribute<IEnumAttribute<string>>(channel, "B").CurrentValueAsString);
         }
 

@@ -53,7 +53,7 @@ namespace CounterInput.Tests
         public void UnknownMeasurementTypeIsRejectedWithThePluginsMessage()
         {
             var host = new Host();
-            var configuration = new JObject { ["Channels"] = new JArray(new JObject { ["Channel Source"] = "Dev1/ctr0", ["Measurement Type"] = "Voltage" }) };
+            var configuration = new JObject { ["Channels"] = new JArray(new JObject { ["ChannelSource"] = "Dev1/ctr0", ["Measurement Type"] = "Voltage" }) };
 
             var error = Assert.Throws<ArgumentException>(() => host.Instrument.ImportConfiguration(configuration.ToString()));
             Assert.Equal("'Voltage' is not a valid function for Counter Input.", error.Message);
