@@ -46,9 +46,8 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.PulseWidth
         public IRange GetCounterRange(IDeviceCapabilities deviceCapabilities, IChannelParameters channelParameters, ICounterParameters counterParameters)
         {
             var sourceCapabilities = (ISourceCapabilities)deviceCapabilities.CapabilitiesForSource(channelParameters.Source);
-            // The range lookup uses the default Units value, so the units in the counter
-            // parameters have no effect on the range.
-            return sourceCapabilities.RangeForMeasurementType(counterParameters.MeasurementType, default(Units));
+            // The range lookup is made in the units of the counter parameters.
+            return sourceCapabilities.RangeForMeasurementType(counterParameters.MeasurementType, counterParameters.Units);
         }
     }
 }

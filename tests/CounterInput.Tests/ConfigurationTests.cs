@@ -57,13 +57,12 @@ namespace CounterInput.Tests
             var host = new Host();
             var configuration = (PulseWidthConfiguration)host.Add(MeasurementType.PulseWidth, "Dev1/ctr2").ActiveCounterConfiguration;
             host.Instrument.ApplyChanges();
-            Assert.Equal(20e6, configuration.TimebaseRate);
+            Assert.Equal((20e6, 1e-6, 0.1), (configuration.TimebaseRate, configuration.Minimum.CurrentValue, configuration.Maximum.CurrentValue));
 
-            configuration.Minimum.CurrentValue = 1e-7;
-            configuration.Maximum.CurrentValue = 1e-6;
+            // The default range in seconds becomes 20 and 2e6 ticks at 20 MHz, inside the range in ticks.
             configuration.Units.CurrentValue = Units.Ticks;
             host.Instrument.ApplyChanges();
-            Assert.Equal((2.0, 20.0, "Ticks"), (Math.Round(configuration.Minimum.CurrentValue, 9), Math.Round(configuration.Maximum.CurrentValue, 9), configuration.Maximum.Units.Units));
+            Assert.Equal((20.0, 2e6, "Ticks"), (Math.Round(configuration.Minimum.CurrentValue, 9), Math.Round(configuration.Maximum.CurrentValue, 9), configuration.Maximum.Units.Units));
         }
 
         [Fact]
