@@ -556,7 +556,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
         {
             var currentValue = MeasurementType.CurrentValue;
             var map = GetMeasurementTypeList(DeviceCapabilities, MeasurementType.CurrentValue, out var coercedType);
-            MeasurementType.UpdateSupportedEnumValueInformationPairsAndValue(map, currentValue);
+            MeasurementType.UpdateSupportedEnumValueInformationPairsAndValue(map, coercedType);
         }
 
         private void UpdateActiveFunctionAttribute()

@@ -299,11 +299,10 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
             IChannelSpecification specification)
         {
             MeasurementType measurementType;
-            // A channel spec with no function defaults to EventCounter, not to the Frequency
-            // default used elsewhere.
+            // A channel spec with no function takes the instrument's default measurement type.
             if (null == specification.Function)
             {
-                measurementType = MeasurementType.EventCounter;
+                measurementType = DefaultChannelMeasurementType;
             }
             else if (!Enum.TryParse(specification.Function, /*ignoreCase*/ true, out measurementType))
             {

@@ -23,7 +23,7 @@ namespace CounterInput.Tests
 
             Assert.Equal(("Counter 0", "Frequency Counter 0", "Dev1/ctr0", MeasurementType.Frequency), (first.Name, first.Alias.CurrentValue, first.Source.CurrentValue, first.MeasurementType.CurrentValue));
             Assert.Equal(("Counter 1", MeasurementType.PulseWidth, "PulseWidth"), (second.Name, second.MeasurementType.CurrentValue, second.ActiveFunction.CurrentValue));
-            Assert.Equal(MeasurementType.EventCounter, third.MeasurementType.CurrentValue);
+            Assert.Equal(MeasurementType.Frequency, third.MeasurementType.CurrentValue);
 
             host.Instrument.RemoveChannel(second);
             var again = host.Add(MeasurementType.DutyCycle, "Dev1/ctr3");
@@ -56,6 +56,13 @@ namespace CounterInput.Tests
             var choices = coerced.MeasurementType.SupportedEnumValueInformationPairs;
             Assert.Equal(8, choices.Count);
             Assert.Equal(new[] { MeasurementType.EventCounter, MeasurementType.Frequency, MeasurementType.LinearPosition }, choices.Where(pair => pair.Value.Enabled).Select(pair => pair.Key).OrderBy(type => type));
+
+            // When the device stops offering the channel's type, the channel moves to a supported one.
+            limited.Devices[0].SupportedMeasurementTypes = new[] { MeasurementType.EventCounter };
+            limited.Instrument.OnDevicesChanged(new[] { "Dev1" });
+            limited.Instrument.ApplyChanges();
+            limited.Driver.QueryCounter(coerced.Alias.CurrentValue, out _, out var reconfigured);
+            Assert.Equal((MeasurementType.EventCounter, MeasurementType.EventCounter), (coerced.MeasurementType.CurrentValue, reconfigured));
         }
 
         [Fact]

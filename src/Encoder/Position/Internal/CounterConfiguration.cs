@@ -196,11 +196,11 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Position.
             ZIndexEnabled = AttributeFactory.CreateBooleanAttribute(AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.ConfigurationChange,
                 new HelpSource(this, "ZIndexEnabled"), false);
-            // Z value is limited to zero or above, unlike initial position.
+            // Z value is a position too, so like initial position it may be negative.
             ZValue = AttributeFactory.CreateDoubleAttribute(AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.ConfigurationChange, new HelpSource(this, "ZValue"),
                 UnitsFactory.CreateMetricUnits(DefaultUnitForInitialPosition),
-                0.0, double.PositiveInfinity, 0.0);
+                double.NegativeInfinity, double.PositiveInfinity, 0.0);
             ZPhase = AttributeFactory.CreateEnumAttribute(AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.ConfigurationChange,
                 new HelpSource(this, "ZPhase"), GetZPhasePairs(),
