@@ -555,7 +555,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
         private void UpdateMeasurementTypeAttribute()
         {
             var currentValue = MeasurementType.CurrentValue;
-            var map = GetMeasurementTypeList(DeviceCapabilities, MeasurementType.CurrentValue, out var coercedType);
+            var map = GetMeasurementTypeList(DeviceCapabilities, currentValue, out var coercedType);
             MeasurementType.UpdateSupportedEnumValueInformationPairsAndValue(map, coercedType);
         }
 

@@ -60,7 +60,6 @@ namespace CounterInput.Tests
             // When the device stops offering the channel's type, the channel moves to a supported one.
             limited.Devices[0].SupportedMeasurementTypes = new[] { MeasurementType.EventCounter };
             limited.Instrument.OnDevicesChanged(new[] { "Dev1" });
-            limited.Instrument.ApplyChanges();
             limited.Driver.QueryCounter(coerced.Alias.CurrentValue, out _, out var reconfigured);
             Assert.Equal((MeasurementType.EventCounter, MeasurementType.EventCounter), (coerced.MeasurementType.CurrentValue, reconfigured));
         }
