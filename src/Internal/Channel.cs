@@ -15,10 +15,7 @@ using NationalInstruments.InstrumentFramework.Plotting;
 using NationalInstruments.InstrumentFramework.Source;
 using NationalInstruments.InstrumentFramework.ViewModel;
 using NationalInstruments.InstrumentFramework.ViewModel.ViewModelAttributes;
-using IHelpSource = NationalInstruments.InstrumentFramework.Help.IHelpSource;
-using HelpSource = NationalInstruments.InstrumentFramework.Help.HelpSource;
-using MonitorModeReadOnly = NationalInstruments.InstrumentFramework.AttributeAccessBehavior;
-using AlwaysReadOnly = NationalInstruments.InstrumentFramework.AttributeAccessBehavior;
+using NationalInstruments.InstrumentFramework.Help;
 
 namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
 {
@@ -520,7 +517,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
         private static IDoubleAttribute CreateDisplayValueAttribute(Units units)
         {
             return AttributeFactory.CreateDoubleCoercibleAttribute(
-                MonitorModeReadOnly.AlwaysReadOnly,
+                AttributeAccessBehavior.AlwaysReadOnly,
                 UpdateBehavior.SingleInitialization,
                 new HelpSource("DisplayValue"), 
                 UnitsFactory.CreateMetricUnits(units),
@@ -534,7 +531,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
             var attributeMeasurementType = GetMeasurementTypeList(deviceCapabilities, measurementType, out var coercedMeasurement);
 
             return AttributeFactory.CreateEnumAttribute(
-                MonitorModeReadOnly.MonitorModeReadOnly,
+                AttributeAccessBehavior.MonitorModeReadOnly,
                 UpdateBehavior.SingleInitialization,
                 new HelpSource(this, "MeasurementType"),
                 attributeMeasurementType,
@@ -545,7 +542,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
         {
             var valueInformations = MeasurementType.SupportedEnumValueInformationPairs.ToDictionary(c => c.Key.ToString(), c => c.Value);
             return AttributeFactory.CreateEnumAttribute(
-                AlwaysReadOnly.AlwaysReadOnly,
+                AttributeAccessBehavior.AlwaysReadOnly,
                 UpdateBehavior.SingleInitialization,
                 new HelpSource("ActiveFunction"),
                 valueInformations,
