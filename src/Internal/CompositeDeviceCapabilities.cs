@@ -22,7 +22,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
         {
             get
             {
-                var measurementTypes = new List<MeasurementType>() as IEnumerable<MeasurementType>;
+                IEnumerable<MeasurementType> measurementTypes = new List<MeasurementType>();
                 DeviceManager.ForEach(
                     di =>
                     {

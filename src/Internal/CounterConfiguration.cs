@@ -161,8 +161,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
                 Maximum.CurrentValue = Math.Floor(Maximum.CurrentValue);
             }
 
-            var counterParameters = CounterParameters;
-            ConfigureCounter(driverOperations, channelParameters, counterParameters, updateInformation);
+            ConfigureCounter(driverOperations, channelParameters, CounterParameters, updateInformation);
             ResetUnitChange();
         }
 

@@ -276,7 +276,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
         {
             // Channels are exchanged before timing, so when importing, timing is applied with the
             // channels already in place.
-            lexicon.ExchangeConfiguration(container, lexicon.Channels, Channels.Cast<Channel>().ToList(), export, ChannelQueueManager);
+            lexicon.ExchangeConfiguration(container, lexicon.Channels, Channels.ToList(), export, ChannelQueueManager);
             // This cast throws unless the lexicon is this instrument's ConfigurationLexicon.
             ConfigurationLexicon configurationLexicon = (ConfigurationLexicon)lexicon;
             lexicon.ExchangeConfiguration(container, configurationLexicon.Timing, Timing, export);

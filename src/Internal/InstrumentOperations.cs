@@ -50,7 +50,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
             }
 
             // Timing and history attributes are queried only when at least one channel is enabled.
-            if (instrumentMemento.Channels.Cast<Channel>().Where(channel => channel.Enabled.CurrentValue).Any())
+            if (instrumentMemento.Channels.Where(channel => channel.Enabled.CurrentValue).Any())
             {
                 instrumentMemento.Timing.Query();
                 instrumentMemento.DisplaySettings.UpdateHistoryAttributes(instrumentMemento.Timing, instrumentMemento.Throughput);
@@ -142,7 +142,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
             // the conversion.
             lock (instrumentMemento)
             {
-                Channel[] channels = instrumentMemento.Channels.Cast<Channel>().ToArray();
+                Channel[] channels = instrumentMemento.Channels.ToArray();
                 PrecisionTimeSpan increment = new PrecisionTimeSpan(xIncrement);
                 var lexicon = new ConfigurationLexicon();
 

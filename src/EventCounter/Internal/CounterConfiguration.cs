@@ -181,16 +181,14 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.EventCounter.Inte
 
         protected override void ExchangeCounterConfiguration(ConfigurationLexicon lexicon, JContainer container, bool export)
         {
-            ConfigurationLexicon l = lexicon;
-
-            lexicon.ExchangeConfiguration(container, l.ActiveEdge, ActiveEdge, export);
-            lexicon.ExchangeConfiguration(container, l.InitialCount, InitialCount, export);
-            lexicon.ExchangeConfiguration(container, l.CountDirectionControl, CountDirectionControl, export);
-            lexicon.ExchangeConfiguration(container, l.CountDirection, CountDirection, export);
-            lexicon.ExchangeConfiguration(container, l.CountDirectionTerminal, CountDirectionTerminal, export);
-            lexicon.ExchangeConfiguration(container, l.ResetControl, ResetControl, export);
-            lexicon.ExchangeConfiguration(container, l.EnableReset, EnableReset, export);
-            lexicon.ExchangeConfiguration(container, l.ResetTerminal, ResetTerminal, export);
+            lexicon.ExchangeConfiguration(container, lexicon.ActiveEdge, ActiveEdge, export);
+            lexicon.ExchangeConfiguration(container, lexicon.InitialCount, InitialCount, export);
+            lexicon.ExchangeConfiguration(container, lexicon.CountDirectionControl, CountDirectionControl, export);
+            lexicon.ExchangeConfiguration(container, lexicon.CountDirection, CountDirection, export);
+            lexicon.ExchangeConfiguration(container, lexicon.CountDirectionTerminal, CountDirectionTerminal, export);
+            lexicon.ExchangeConfiguration(container, lexicon.ResetControl, ResetControl, export);
+            lexicon.ExchangeConfiguration(container, lexicon.EnableReset, EnableReset, export);
+            lexicon.ExchangeConfiguration(container, lexicon.ResetTerminal, ResetTerminal, export);
         }
 
         /// <summary>
