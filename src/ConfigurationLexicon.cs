@@ -142,7 +142,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput
         }
         #endregion
 
-        #region Angular and Linear Counter Proerties
+        #region Angular and Linear Counter Properties
         public string DecodingType
         {
             get { return DecodingTypeKey; }

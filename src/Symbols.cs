@@ -105,11 +105,11 @@ namespace NationalInstruments.InstrumentFramework.CounterInput
         /// <summary>
         /// Queries a counter configuration.
         /// </summary>
-        /// <param name="sensorName">The counter name in hardware.</param>
+        /// <param name="counterName">The counter name in hardware.</param>
         /// <param name="measurementType">The task's measurement type.</param>
         /// <param name="channelParameters">The channel parameters.</param>
         /// <param name="counterParameters">The counter parameters.</param>
-        void QueryCounter(string sensorName, MeasurementType measurementType, out IChannelParameters channelParameters, out ICounterParameters counterParameters);
+        void QueryCounter(string counterName, MeasurementType measurementType, out IChannelParameters channelParameters, out ICounterParameters counterParameters);
 
         /// <summary>
         /// Configures a counter with the specified parameters.

@@ -590,9 +590,9 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
 
             var informationMapped = information.ToDictionary(c => c.Function, c =>
             {
-                var variable = new EnumValueInformation(c);
-                variable.Enabled = supportedTypes.Contains(c.Function);
-                return (IEnumValueInformation)variable;
+                var valueInformation = new EnumValueInformation(c);
+                valueInformation.Enabled = supportedTypes.Contains(c.Function);
+                return (IEnumValueInformation)valueInformation;
             });
 
             return informationMapped;

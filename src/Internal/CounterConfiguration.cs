@@ -165,10 +165,10 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
             ResetUnitChange();
         }
 
-        public void Query(string sensorName, IDriverOperations driverOperations, out IChannelParameters channelParameters)
+        public void Query(string counterName, IDriverOperations driverOperations, out IChannelParameters channelParameters)
         {
             ICounterParameters counterParameters;
-            QueryCounter(sensorName, driverOperations, out channelParameters, out counterParameters);
+            QueryCounter(counterName, driverOperations, out channelParameters, out counterParameters);
 
             Units.CurrentValue = counterParameters.Units;
         }
@@ -264,11 +264,11 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
 
         protected abstract void ResetCounter(ICounterCapabilities counterCapabilities, string source, string terminal);
 
-        protected abstract void UpdateCounter(ICounterCapabilities sensorCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels);
+        protected abstract void UpdateCounter(ICounterCapabilities counterCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels);
 
         protected abstract IEnumerable<IAttribute> CollectSynchronizedCounterAttributes();
 
-        protected abstract void QueryCounter(string sensorName, IDriverOperations driverOperations, out IChannelParameters channelParameters, out ICounterParameters counterParameters);
+        protected abstract void QueryCounter(string counterName, IDriverOperations driverOperations, out IChannelParameters channelParameters, out ICounterParameters counterParameters);
 
         protected abstract void ExchangeCounterConfiguration(ConfigurationLexicon lexicon, JContainer container, bool export);
 

@@ -177,9 +177,9 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Internal
 
                     // Add a serialized ITextFormatter object for data analysis to use in displaying formatted measurements
                     waveform.ExtendedProperties.Add(WaveformMetadataKeys.FormatFactoryIdentifier, "{5D2CAE8E-815A-45DD-916D-F2E1456952FD}");
-                    var ttlFormatterJson = new JObject();
-                    channel.DisplayValue.ValueFormatter.ExchangeConfiguration(lexicon, ttlFormatterJson, true);
-                    var formatFactoryParameters = ttlFormatterJson.ToString();
+                    var valueFormatterJson = new JObject();
+                    channel.DisplayValue.ValueFormatter.ExchangeConfiguration(lexicon, valueFormatterJson, true);
+                    var formatFactoryParameters = valueFormatterJson.ToString();
                     waveform.ExtendedProperties.Add(WaveformMetadataKeys.FormatFactoryParameters, formatFactoryParameters);
 
                     // Report waveforms collection

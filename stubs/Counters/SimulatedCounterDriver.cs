@@ -88,12 +88,12 @@ namespace SimulatedCounters
         /// Answers the kept objects; for PulseWidth the counter parameters carry the timebase rate of
         /// the counter.
         /// </summary>
-        public void QueryCounter(string sensorName, MeasurementType measurementType, out IChannelParameters channelParameters, out ICounterParameters counterParameters)
+        public void QueryCounter(string counterName, MeasurementType measurementType, out IChannelParameters channelParameters, out ICounterParameters counterParameters)
         {
-            int index = IndexOf(sensorName);
+            int index = IndexOf(counterName);
             if (index < 0)
             {
-                throw new ArgumentException("The counter '" + sensorName + "' is not configured.", nameof(sensorName));
+                throw new ArgumentException("The counter '" + counterName + "' is not configured.", nameof(counterName));
             }
 
             channelParameters = counters[index].Key;

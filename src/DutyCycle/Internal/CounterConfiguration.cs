@@ -80,7 +80,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.DutyCycle.Interna
             string terminal)
         { }
 
-        protected override void UpdateCounter(NationalInstruments.InstrumentFramework.CounterInput.ICounterCapabilities sensorCapabilities, string source,
+        protected override void UpdateCounter(NationalInstruments.InstrumentFramework.CounterInput.ICounterCapabilities counterCapabilities, string source,
             IDriverOperations driverOperations,
             IEnumerable<IChannel> activeChannels)
         { }

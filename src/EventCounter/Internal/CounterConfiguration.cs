@@ -203,7 +203,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.EventCounter.Inte
         /// Limits every enum attribute to what the selected source supports, with labels looked up
         /// in resources under the enum member name.
         /// </summary>
-        protected override void UpdateCounter(CounterInput.ICounterCapabilities sensorCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels)
+        protected override void UpdateCounter(CounterInput.ICounterCapabilities counterCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels)
         {
             var sourceCapabilities = (ISourceCapabilities)DeviceCapabilities.CapabilitiesForSource(source);
             var supportedActiveEdgeTypes = sourceCapabilities.SupportedActiveEdges;
@@ -291,12 +291,12 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.EventCounter.Inte
 
         private static IEnumAttribute<CountDirection> CreateCountDirectionAttribute()
         {
-            var controlTypeLocalizedMapping = new Dictionary<CountDirection, string>
+            var countDirectionLocalizedMapping = new Dictionary<CountDirection, string>
             {
                 { CounterInput.CountDirection.CountUp, Strings.CountUp },
                 { CounterInput.CountDirection.CountDown, Strings.CountDown }
             };
-            return AttributeFactory.CreateEnumCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.ImmediateWhileTaskIsActive, new HelpSource(nameof(CountDirection)), controlTypeLocalizedMapping, CounterInput.CountDirection.CountUp);
+            return AttributeFactory.CreateEnumCoercibleAttribute(AttributeAccessBehavior.MonitorModeReadOnly, UpdateBehavior.ImmediateWhileTaskIsActive, new HelpSource(nameof(CountDirection)), countDirectionLocalizedMapping, CounterInput.CountDirection.CountUp);
         }
 
         /// <summary>

@@ -90,7 +90,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.FrequencyCounter.
             // Nothing to reset
         }
 
-        protected override void UpdateCounter(CounterInput.ICounterCapabilities sensorCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels)
+        protected override void UpdateCounter(CounterInput.ICounterCapabilities counterCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels)
         {
             // Nothing to update
         }

@@ -32,10 +32,10 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.PulseWidth.Intern
         {
             // The first capabilities entry that lists the channel's source is used. If none lists
             // it, First throws InvalidOperationException.
-            var ccapabilities = (ICounterCapabilities)CounterCapabilitiesList.First(cc => cc.Sources.Contains(channelParameters.Source));
+            var counterCapabilities = (ICounterCapabilities)CounterCapabilitiesList.First(cc => cc.Sources.Contains(channelParameters.Source));
             // The cast throws if the matched capabilities do not implement this namespace's
             // ICounterCapabilities.
-            return ccapabilities.GetCounterRange(deviceCapabilities, channelParameters, counterParameters);
+            return counterCapabilities.GetCounterRange(deviceCapabilities, channelParameters, counterParameters);
         }
     }
 }

@@ -124,7 +124,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.PulseWidth.Intern
             // Nothing to reset
         }
 
-        protected override void UpdateCounter(CounterInput.ICounterCapabilities sensorCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels)
+        protected override void UpdateCounter(CounterInput.ICounterCapabilities counterCapabilities, string source, IDriverOperations driverOperations, IEnumerable<IChannel> activeChannels)
         {
             // Nothing to update
         }

@@ -57,7 +57,7 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Velocity.
             return Enumerable.Empty<Terminal>();
         }
 
-        public override void AddConfigurationPaneViewModelAttributes(IInstrument instrument, IList<IViewModelAttribute> parent)
+        public override void AddConfigurationPaneViewModelAttributes(IInstrument instrument, IList<IViewModelAttribute> groups)
         {
         }
 

@@ -83,10 +83,10 @@ namespace NationalInstruments.InstrumentFramework.CounterInput.Encoder.Velocity.
         /// Maps a velocity unit to its distance-per-pulse unit; a unit with no mapping yields
         /// NoUnits.
         /// </summary>
-        private static Units GetPulseRatioUnitFromUnit(Units ratioUnit)
+        private static Units GetPulseRatioUnitFromUnit(Units velocityUnit)
         {
             Units pulseRatioUnit;
-            if (!PulseRatioUnitsDictionary.TryGetValue(ratioUnit, out pulseRatioUnit))
+            if (!PulseRatioUnitsDictionary.TryGetValue(velocityUnit, out pulseRatioUnit))
             {
                 pulseRatioUnit = InstrumentFramework.Units.NoUnits;
             }
